@@ -1,0 +1,47 @@
+using UnityEngine;
+
+public class CrabAudio : MonoBehaviour
+{
+    [SerializeField]
+    CrabLogic logic;
+
+    [SerializeField]
+    float qirpDelay;
+
+    [SerializeField]
+    float qirpVarianceRange;
+
+    [SerializeField]
+    AudioClip[] clips;
+
+    AudioSource audio;
+
+    float timeWaited;
+    float currentTimeToWait;
+
+    void Start()
+    {
+        logic = GetComponent<CrabLogic>();
+        audio = GetComponent<AudioSource>();
+        // sizeIndex / 10 is integer division, so pitch stays 1 until sizeIndex reaches 10.
+        audio.pitch = logic.sizeIndex / 10 + 1;
+        // Each chirp is followed by a wait between qirpDelay and qirpDelay + qirpVarianceRange.
+        currentTimeToWait = qirpDelay + Random.Range(0, qirpVarianceRange);
+        timeWaited = 0;
+    }
+    
+    void Update()
+    {
+        if (timeWaited >= currentTimeToWait)
+        {
+            audio.pitch = logic.sizeIndex / 10 + 1;
+            audio.clip = clips[Random.Range(0, clips.Length)];
+            audio.Play();
+            currentTimeToWait = qirpDelay + Random.Range(0, qirpVarianceRange);
+            timeWaited = 0;
+        }
+
+        timeWaited += Time.deltaTime;
+
+    }
+}
