@@ -29,7 +29,6 @@ public static class Game
     {
         Engine.Reset();
         Random.InitState(seed);
-        LayerMask.names[0] = "Default";
         LayerMask.names[8] = "Ground";
         LayerMask.names[9] = "CollideWithNothing";
         GameObject scene = new GameObject("Scene");
