@@ -259,7 +259,7 @@ public class GameTests
         Assert.Contains(small, Available);
         // The popped shell is too small for it now; the largest is worn until the crab dies of old age.
         Run("wait 0.5");
-        Assert.NotEqual(CrabState.ChaseShell, State(crab));
+        Assert.True(crab.NeedsShell && State(crab) != CrabState.ChaseShell);
         Run("press 130 300", "wait 6", "release");
         Shell large = Available.Single(s => s != small);
         StepUntil(() => !crab, 30);
