@@ -23,8 +23,8 @@ public class CrabAudio : MonoBehaviour
     {
         logic = GetComponent<CrabLogic>();
         audio = GetComponent<AudioSource>();
-        // sizeIndex / 10 is integer division, so pitch stays 1 until sizeIndex reaches 10.
-        audio.pitch = logic.sizeIndex / 10 + 1;
+        // Pitch rises a tenth per size index.
+        audio.pitch = logic.sizeIndex / 10f + 1;
         // Each chirp is followed by a wait between qirpDelay and qirpDelay + qirpVarianceRange.
         currentTimeToWait = qirpDelay + Random.Range(0, qirpVarianceRange);
         timeWaited = 0;
@@ -34,7 +34,7 @@ public class CrabAudio : MonoBehaviour
     {
         if (timeWaited >= currentTimeToWait)
         {
-            audio.pitch = logic.sizeIndex / 10 + 1;
+            audio.pitch = logic.sizeIndex / 10f + 1;
             audio.clip = clips[Random.Range(0, clips.Length)];
             audio.Play();
             currentTimeToWait = qirpDelay + Random.Range(0, qirpVarianceRange);

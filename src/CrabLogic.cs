@@ -181,8 +181,8 @@ public class CrabLogic : MonoBehaviour
         }
         AudioManager.Instance.PlayAudio(Sound.Death);
         
-        // The burst is parented to this crab, so it is destroyed with it on the next line.
-        Instantiate(bubbleBurstPrefab, gameObject.transform);
+        // The burst is left where the crab was, so it outlives it.
+        Instantiate(bubbleBurstPrefab, transform.position, Quaternion.identity);
         Destroy(gameObject);
     }
 

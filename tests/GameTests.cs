@@ -110,6 +110,8 @@ public class GameTests
         Assert.False(crab);
         Assert.Contains("sound: Death", output.ToString());
         Assert.False(bar);
+        // The burst outlives the crab, where it died.
+        Assert.True(Vector3.Distance(crab.transform.position, Object.FindObjectOfType<ParticleAutoDestroy>().transform.position) < 0.05f);
     }
 
     [Fact]
@@ -136,11 +138,13 @@ public class GameTests
     {
         Run("wait 10.1");
         AudioSource voice = Crabs[0].GetComponent<AudioSource>();
+        Crabs[0].sizeIndex = 2;
         Run("wait 3.9");
         Assert.DoesNotContain("sound: Chirp", output.ToString());
         Run("wait 4.2");
         Assert.Contains("sound: Chirp", output.ToString());
         Assert.Contains(voice.clip, Game.Get<AudioClip[]>(Crabs[0].GetComponent<CrabAudio>(), "clips"));
+        Assert.Equal(1.2f, voice.pitch, 3);
     }
 
     [Fact]
