@@ -28,13 +28,11 @@ public class ChestController : MonoBehaviour
         // carried over.
         if (t >= waitTime)
         {
-            bool isOpen = !isOn;
-
             isOn = !isOn;
             anim.SetBool("IsOpen", isOn);
             t = 0;
 
-            if (isOpen)
+            if (isOn)
             {
                 pt.Play();
             }
