@@ -54,7 +54,7 @@ public class CrabManager : MonoBehaviour
         // if no ground lies under that area.
         while (!Physics.Raycast(
             new Vector3(Random.Range(- mapSize.x, mapSize.x), 20, Random.Range(-mapSize.y, mapSize.y)), Vector3.down, 
-            out hitInfo, Mathf.Infinity, (int) groundLayerMask));
+            out hitInfo, Mathf.Infinity, groundLayerMask));
 
         return hitInfo.point;
     }
