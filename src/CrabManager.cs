@@ -131,7 +131,7 @@ public class CrabManager : MonoBehaviour
         
        
         // Shells with no NavMesh point within reach are unreachable and never chosen.
-        if(!NavMesh.SamplePosition(shell.transform.position, out NavMeshHit hit, CrabLogic.PickUpDistance + shell.transform.localScale.x / 2.0f, -1))
+        if(!NavMesh.SamplePosition(shell.transform.position, out NavMeshHit hit, CrabLogic.PickUpDistance + shell.transform.localScale.x / 2.0f, NavMesh.AllAreas))
        {
            return Mathf.NegativeInfinity;
         }

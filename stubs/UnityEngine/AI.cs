@@ -11,6 +11,8 @@ namespace UnityEngine.AI
 
     public static class NavMesh
     {
+        public const int AllAreas = -1;
+
         // The nearest point of the walkable surface within the distance.
         public static bool SamplePosition(Vector3 sourcePosition, out NavMeshHit hit, float maxDistance, int areaMask)
         {
@@ -45,7 +47,7 @@ namespace UnityEngine.AI
 
         public bool SetDestination(Vector3 target)
         {
-            hasPath = NavMesh.SamplePosition(target, out NavMeshHit hit, Mathf.Infinity, -1);
+            hasPath = NavMesh.SamplePosition(target, out NavMeshHit hit, Mathf.Infinity, NavMesh.AllAreas);
             destination = hit.position;
             return hasPath;
         }
