@@ -273,12 +273,12 @@ public class CrabLogic : MonoBehaviour
         currentState = CrabState.Waiting;
     }
     
-    public void CrabInit(FollowCrab follow, CrabManager mgnr)
+    public void CrabInit(FollowCrab follow, CrabManager manager)
     {
         // The progress bar Image must sit on the FollowCrab object itself.
         timeBar = follow.GetComponent<Image>();
         
-        m_crabManager = mgnr;
+        m_crabManager = manager;
         
         currentState = CrabState.Waiting;
     }
