@@ -8,10 +8,10 @@ public class EnableRandom : MonoBehaviour
     void OnEnable()
     {
         // Exactly one object is active after enabling; an empty array does nothing.
-        int randr = Random.Range(0, gameObjects.Length);
+        int randomIndex = Random.Range(0, gameObjects.Length);
         for (int i = 0; i < gameObjects.Length; i++)
         {
-            if (i == randr)
+            if (i == randomIndex)
             {
                 gameObjects[i].SetActive(true);
             }
